@@ -9,14 +9,16 @@ namespace GAEBXmlChecker.Tests
 {
     public class GAEBCheckerTests
     {
-        private const string NS = "http://www.gaeb.de/GAEB_DA_XML/200407";
         private const string NS84 = "http://www.gaeb.de/GAEB_DA_XML/DA84/3.2";
 
         /// <summary>
-        /// A GAEB file with every header value; extra is inserted before the phase element.
+        /// A GAEB file with every header value, in the namespace of its version (and phase for 3.2);
+        /// extra is inserted before the phase element.
         /// </summary>
-        private static string Gaeb(string ns, string version, string versDate, string element, string dp, string extra = "")
+        private static string Gaeb(string version, string versDate, string element, string dp, string extra = "")
         {
+            string ns = version == "3.2" ? "http://www.gaeb.de/GAEB_DA_XML/DA" + dp + "/3.2"
+                : version == "2.1" ? "http://www.gaeb.de/GAEB_DA_XML/200511" : "http://www.gaeb.de/GAEB_DA_XML/200407";
             return "<GAEB xmlns=\"" + ns + "\"><GAEBInfo><Version>" + version + "</Version><VersDate>" + versDate
                 + "</VersDate><Date>2024-05-01</Date><ProgSystem>Sys</ProgSystem><ProgName>Prog</ProgName></GAEBInfo>"
                 + "<PrjInfo><NamePrj>Schule</NamePrj></PrjInfo>" + extra + "<" + element + "><DP>" + dp
@@ -39,7 +41,7 @@ namespace GAEBXmlChecker.Tests
         public void MainWritesProtocolWithHeaderAndLog()
         {
             string protocol = Path.GetTempFileName();
-            int exitCode = Program.Main(new[] { WriteFile(Gaeb(NS84, "3.2", "2013-10", "Award", "84")), protocol });
+            int exitCode = Program.Main(new[] { WriteFile(Gaeb("3.2", "2013-10", "Award", "84")), protocol });
 
             Assert.Equal(0, exitCode);
             XmlDocument doc = new XmlDocument();
@@ -92,7 +94,7 @@ namespace GAEBXmlChecker.Tests
             Assert.Equal(ExitCode.GAEBFileNotWellFormedXml, checker.TestFile(WriteFile("<GAEB><GAEBInfo></GAEB>")));
             Assert.Equal(LogEntryType.Error, checker.Log.Entries.Single().EntryType);
 
-            Assert.Equal(ExitCode.GAEBFileUnknownVersion, checker.TestFile(WriteFile(Gaeb(NS, "3.0", "2004-07", "Award", "31"))));
+            Assert.Equal(ExitCode.GAEBFileUnknownVersion, checker.TestFile(WriteFile(Gaeb("3.0", "2004-07", "Award", "31"))));
             Assert.Equal(new[] { "Fehler: Unbekannte GAEB Version." }, Lines(checker.Log));
             // The header values are still read from a file whose version is unknown.
             Assert.Equal("3.0", checker.Version);
@@ -127,10 +129,9 @@ namespace GAEBXmlChecker.Tests
         [InlineData("3.2", "2013-10", "Order", "97", "Version_3_2_97")]
         public void ValidFileOfEachVersionPasses(string version, string versDate, string element, string dp, string schemaTag)
         {
-            string ns = version == "3.2" ? "http://www.gaeb.de/GAEB_DA_XML/DA" + dp + "/3.2" : version == "2.1" ? "http://www.gaeb.de/GAEB_DA_XML/200511" : NS;
             GAEBChecker checker = new GAEBChecker();
 
-            Assert.Equal(ExitCode.Success, checker.TestFile(WriteFile(Gaeb(ns, version, versDate, element, dp))));
+            Assert.Equal(ExitCode.Success, checker.TestFile(WriteFile(Gaeb(version, versDate, element, dp))));
             Assert.Contains("Schema Tag: " + schemaTag, Lines(checker.Log));
             Assert.Equal(new DateTime(2024, 5, 1), checker.Date);
         }
@@ -142,7 +143,7 @@ namespace GAEBXmlChecker.Tests
         {
             GAEBChecker checker = new GAEBChecker();
 
-            Assert.Equal(ExitCode.GAEBFileNotValidAgainstSchema, checker.TestFile(WriteFile(Gaeb(NS84, "3.2", "2013-10", "Award", "84").Replace(find, replace))));
+            Assert.Equal(ExitCode.GAEBFileNotValidAgainstSchema, checker.TestFile(WriteFile(Gaeb("3.2", "2013-10", "Award", "84").Replace(find, replace))));
             Assert.Contains(checker.Log.Entries, entry => entry.EntryType.ToString() == entryType && entry.Message.Length > 0);
             Assert.Equal("Schema validierung beendet mit Fehler.", checker.Log.Entries.Last().Message);
         }
@@ -151,7 +152,7 @@ namespace GAEBXmlChecker.Tests
         public void ElementsOfOtherNamespacesAreRemovedAndCounted()
         {
             string extra = "<x:Extra xmlns:x=\"urn:x\"><x:Inner/></x:Extra><x:More xmlns:x=\"urn:x\"/>";
-            string xml = Gaeb(NS84, "3.2", "2013-10", "Award", "84", extra)
+            string xml = Gaeb("3.2", "2013-10", "Award", "84", extra)
                 .Replace("<GAEB ", "<GAEB xml:lang=\"de\" ")
                 .Replace("</GAEB>", "<Signature xmlns=\"http://www.w3.org/2000/09/xmldsig#\"/></GAEB>");
             GAEBChecker checker = new GAEBChecker();
@@ -166,10 +167,9 @@ namespace GAEBXmlChecker.Tests
         [InlineData("3.2", "2012-01", "84", ExitCode.GAEBFileUnknownVersion, "Fehler: Unbekannte GAEB Version.")]
         public void VersionDateRulesPickSchema(string version, string versDate, string dp, ExitCode expected, string line)
         {
-            string ns = version == "3.2" ? NS84 : NS;
             GAEBChecker checker = new GAEBChecker();
 
-            Assert.Equal(expected, checker.TestFile(WriteFile(Gaeb(ns, version, versDate, "Award", dp))));
+            Assert.Equal(expected, checker.TestFile(WriteFile(Gaeb(version, versDate, "Award", dp))));
             Assert.Contains(line, Lines(checker.Log));
         }
     }
