@@ -61,8 +61,7 @@ namespace GAEBXmlChecker
             this._Log.AddInfo("Datei: " + gaebFileName);
 
             // validate
-            result = Validator.Validate(this._GAEBDocument, this._GAEBVersion.Value, this._Log);
-            return result;
+            return Validator.Validate(this._GAEBDocument, this._GAEBVersion.Value, this._Log);
         }
 
         public XmlDocument GetProtocol()
@@ -181,8 +180,7 @@ namespace GAEBXmlChecker
                 {
                     // Only the exact yyyy-MM-dd pattern is accepted. A time part or any other
                     // order leaves Date null and adds nothing to the log.
-                    DateTime date = XmlConvert.ToDateTime(dateNode.InnerText, "yyyy-MM-dd");
-                    this._Date = date;
+                    this._Date = XmlConvert.ToDateTime(dateNode.InnerText, "yyyy-MM-dd");
                 }
                 catch (FormatException)
                 { }

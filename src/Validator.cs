@@ -61,7 +61,7 @@ namespace GAEBXmlChecker {
 
                 // Save leaves the stream at its end, so without this rewind the reader would see
                 // no content.
-                memoryStream.Position = 0L;
+                memoryStream.Position = 0;
                 XmlReader gaebDaXmlReader = XmlReader.Create(memoryStream, xmlReaderSettings);
                 // The loop only drives the reader; each schema problem reaches the log through
                 // ValidationEventHandler.
