@@ -43,7 +43,7 @@ namespace GAEBXmlChecker.Tests
             string protocol = Path.GetTempFileName();
             int exitCode = Program.Main(new[] { WriteFile(Gaeb("3.2", "2013-10", "Award", "84")), protocol });
 
-            Assert.Equal(0, exitCode);
+            Assert.Equal((int)ExitCode.Success, exitCode);
             XmlDocument doc = new XmlDocument();
             doc.Load(protocol);
             XmlElement header = (XmlElement)doc.SelectSingleNode("/Protocol/Header");
